@@ -25,7 +25,6 @@ using DRAVEVIO.Robotics.Tps.Taf.DevUtil;
 using DRAVEVIO.Robotics.Dcl;
 using DRAVEVIO.Robotics.Dcl.Cfg;
 using DRAVEVIO.Robotics.Dcl.TPU;
-using DRAVEVIO.Robotics.Dcl.ObjectBrowser;
 using DRAVEVIO.Robotics.Dcl.OB.Helpers;
 using DRAVEVIO.Robotics.Dcl.Rapid;
 
@@ -579,6 +578,20 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 
             Invoke( (EventHandler) OnConnectionStateChangedEx );
 
+        }
+
+        /// <summary>
+        /// Status messages may arrive off the UI thread too. When the camera is held by another
+        /// connection, the break-connection prompt is shown once; BreakConnection answers it.
+        /// </summary>
+        private void OnStatusMessageChanged(object sender, EventArgs e)
+        {
+            Invoke( (EventHandler) delegate
+            {
+                NetTrace.Write("CameraDisplay::StatusMessageChanged: " + StatusMessage + "\n");
+                if (CameraInUse && _messageBoxBreakConnection == null)
+                    _messageBoxBreakConnection = GTPUMessageBox.Show(MessageBoxParent, BreakConnection, _breakConnectionMsgBox_Message, _breakConnectionMsgBox_Header, MessageBoxIcon.Question, MessageBoxButtons.OKCancel);
+            } );
         }
 
         private void OnConnectionStateChangedEx(object sender, EventArgs e)

@@ -403,9 +403,8 @@ namespace DRAVEVIO.Robotics.IntegratedVision
           {
             if (cam.MACAddress == cfgCam.MACAddress)
             {
-              // The existing entry is addressed by MAC here, while UnConfigureCamera addresses it
-              // by name.
-              URL = CameraTypeURL + "/" + cam.MACAddress;
+              // The existing entry is addressed by its configured name, as in UnConfigureCamera.
+              URL = CameraTypeURL + "/" + cfgCam.Name;
 
               CfgHelper.WriteData(URL + "/" + CONFIG_PARAMETER_NAME, cam.Name);
               return;

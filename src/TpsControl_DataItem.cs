@@ -186,8 +186,9 @@ namespace DRAVEVIO.Robotics.IntegratedVision
         {
             // Invoke marshals the update onto the UI thread, since ValueChanged can be raised off
             // it; it blocks until the handler runs and throws if the control has no window handle
-            // yet or has been disposed.
-            this.Invoke(new EventHandler(Data_ValueChangedEx), new object[0]);
+            // yet or has been disposed. Sender and arguments are passed, since Mono does not
+            // fill them in for an EventHandler.
+            this.Invoke(new EventHandler(Data_ValueChangedEx), this, EventArgs.Empty);
 
         }
         protected virtual void Data_ValueChangedEx(object sender, EventArgs e)

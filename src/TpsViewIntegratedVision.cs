@@ -372,7 +372,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             // _serviceButton
             // 
             this._serviceButton = new TpsCtrlPicButtonEx();
-            this._operatorButton.BackColor = Color.White;
+            this._serviceButton.BackColor = Color.White;
             this._serviceButton.DownImage = _ivServiceButtonDownImage;
             this._serviceButton.BorderStyle = BorderStyle.None; // Get rid of any border
             this._serviceButton.Font = TpsFont.Font12b;
@@ -627,6 +627,9 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 
         private void StartOperatorView()
         {
+            // The licence is accepted (or there is none): the start page offers both views.
+            foreach (Control control in new Control[] { _operatorButton, _lblOperatorView, _serviceButton, _lblServiceOptions })
+                control.Enabled = control.Visible = true;
             StartOperatorView(false);
         }
 

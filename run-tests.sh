@@ -1,0 +1,7 @@
+#!/usr/bin/env bash
+# Builds everything (view, texts, stand-ins, start program, tests) and runs all tests under Xvfb.
+set -euo pipefail
+cd "$(dirname "$0")"
+dotnet build IntegratedVision.slnx -nologo -v q
+xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
+    bin/TpsViewIntegratedVision.Tests.dll -parallel none -noshadow
