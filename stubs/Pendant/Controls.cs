@@ -77,6 +77,22 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
         public bool Multiline { get; set; }
 
         public bool WordWrap { get; set; }
+
+        /// <summary>
+        /// The pendant shows a line taller than the label cut at its bottom edge; Mono's Label
+        /// leaves such a line out (a 16-pixel caption in TpsFont.Font10b showed nothing).
+        /// </summary>
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            int align = (int)TextAlign;
+            using (var format = new StringFormat())
+            using (var brush = new SolidBrush(Enabled ? ForeColor : SystemColors.GrayText))
+            {
+                format.Alignment = (align & 0x444) != 0 ? StringAlignment.Far : (align & 0x222) != 0 ? StringAlignment.Center : StringAlignment.Near;
+                format.LineAlignment = align >= 0x100 ? StringAlignment.Far : align >= 0x10 ? StringAlignment.Center : StringAlignment.Near;
+                e.Graphics.DrawString(Text, Font, brush, ClientRectangle, format);
+            }
+        }
     }
 
     public class Button : System.Windows.Forms.Button
