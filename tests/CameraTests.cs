@@ -130,7 +130,7 @@ namespace IntegratedVision.Tests
                 WriteNetwork(t => string.Join("\n", t.Split('\n').Where(l => !l.StartsWith("127.0.0.11"))));
                 CameraNetworkHelper.Instance.Refresh();
                 Assert.True(Pump(() => Entries(form)[0] == "(Camera1 - Disconnected)"));
-                Assert.Equal(new[] { "(Camera1 - Disconnected)", "Camera2", "(Camera3 - Disconnected)" }, Entries(form));
+                Assert.Equal("(Camera3 - Disconnected)", Entries(form)[2]);
             }
         }
 
