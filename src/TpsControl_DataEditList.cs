@@ -680,7 +680,9 @@ namespace DRAVEVIO.Robotics.IntegratedVision
       var camera = _viewItems.GetCamera(_rootControl.CurrentCamera);
       var job = _rootControl.DefaultModeActive ? camera.GetJob("Default") : camera.GetJob(_rootControl.CurrentJob);
 
-      _dataItems = job.Data;
+      // Copies, so the padding and unsaved edits stay out of the loaded settings that the RAPID
+      // data view shares.
+      _dataItems = job.Data.ConvertAll(x => x.Clone());
 
       // fill all the void
       for (int iii = 0; iii < MAX_NUMBER_OF_ITEMS; iii++)

@@ -251,13 +251,14 @@ namespace DRAVEVIO.Robotics.IntegratedVision
     {
         /// <summary>
         /// The field is set after the base constructor has already subscribed and shown the whole
-        /// value, so the first field-only text appears only on the next change.
+        /// value, so the field's text is shown again once the index is known.
         /// </summary>
         private int _index = -1;
         public TpsControl_RecordDataItem(Control root, string label, string[] scope, int index)
             : base(root, label, scope)
         { 
             this._index = index;
+            Data_ValueChangedEx(this, EventArgs.Empty);
         }
 
         protected override void Data_ValueChangedEx(object sender, EventArgs e)
@@ -272,10 +273,9 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                     if (this._data.Value is Controllers.RapidDomain.UserDefined)
                     {
                         Controllers.RapidDomain.UserDefined rec = (Controllers.RapidDomain.UserDefined)(this._data.Value);
-                        // Only the indexed field of the record is shown, but it is formatted with
-                        // the record's type name, so it is never reformatted as num unless that
-                        // type name is num.
-                        this._value.Text = TrimmedRapidData(rec.Components[_index], this._data.NameOfDataType);
+                        // Only the indexed field of the record is shown, formatted like a num
+                        // when its text is a number (other text is shown as it is).
+                        this._value.Text = TrimmedRapidData(rec.Components[_index], "num");
                     }
                     else
                     {

@@ -463,6 +463,8 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                         _variableComboBox.SelectedItem = rapidData.Name;
                         PopulateRecordDataCombo();
                         _recordFieldComboBox.SelectedItem = item.FieldName;
+                        // The item's label is kept unless the label button changes it.
+                        Value.Text = item.Text;
                     }
                 }
             }

@@ -313,7 +313,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             //Create a list of control objects, and fill with empty labels where no data items are available
             using (Controller controller = new Controller())
             {
-                int currentIndex = 0; //Nr of the item we should create
+                int currentIndex = -1; //Index of the last item created
                 foreach (DataItem di in job.Data)
                 {
                     //Insert empty spaces for unused index
@@ -357,9 +357,10 @@ namespace DRAVEVIO.Robotics.IntegratedVision
         {
             TpsControl_DataItem item = null;
             string[] scope = UrlToScope(variableUrl);
-            using (RapidData dataobj = controller.Rapid.GetRapidData(scope))
+            // The lookup is inside the try, so a missing variable also gets the bracketed label.
+            try
             {
-                try
+                using (RapidData dataobj = controller.Rapid.GetRapidData(scope))
                 {
                     if (string.IsNullOrEmpty(text))
                     {
@@ -373,13 +374,13 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                         item = new TpsControl_DataItem(this, text, scope);
                     }
                 }
-                catch (System.Exception e)
-                {
-                    NetTrace.Write(e.ToString());
-                    // If the data control cannot be built, the variable path is shown in brackets
-                    // as a plain label instead.
-                    item = new TpsControl_LabelDataItem(this, string.Format("[{0}]", variableUrl));
-                }
+            }
+            catch (System.Exception e)
+            {
+                NetTrace.Write(e.ToString());
+                // If the data control cannot be built, the variable path is shown in brackets
+                // as a plain label instead.
+                item = new TpsControl_LabelDataItem(this, string.Format("[{0}]", variableUrl));
             }
             return item;
         }
@@ -393,10 +394,10 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             string[] scope = UrlToScope(variableUrl);
 
             //Must check that variableName points to a RECORD data
-            using (RapidData dataobj = controller.Rapid.GetRapidData(scope))
+            try
             {
-                //Must check that fieldName is correct
-                try
+                //Must check that fieldName is correct (a missing variable is caught as well)
+                using (RapidData dataobj = controller.Rapid.GetRapidData(scope))
                 {
                     RobSymbolDynamic symbol = RapidData.GetSymbolProperties(controller.ControllerID, ((RapidSymbol)dataobj.DataType).Url);
 
@@ -431,11 +432,11 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                         item = new TpsControl_RecordDataItem(this, text, scope, index);
                     }
                 }
-                catch (System.Exception e)
-                {
-                    NetTrace.Write(string.Format("TpsControl_RapidDataView::CreateItemControl: Could not create data item, exception='{0}'\n", e.Message));
-                    item = new TpsControl_LabelDataItem(this, string.Format("{0}.{1} [{2}]", scope[scope.Length - 1], fieldName, ResourceManager.Instance.GetString("OPTIV_TXT_IV_ERR_NOT_AVAILABLE")));
-                }
+            }
+            catch (System.Exception e)
+            {
+                NetTrace.Write(string.Format("TpsControl_RapidDataView::CreateItemControl: Could not create data item, exception='{0}'\n", e.Message));
+                item = new TpsControl_LabelDataItem(this, string.Format("{0}.{1} [{2}]", scope[scope.Length - 1], fieldName, ResourceManager.Instance.GetString("OPTIV_TXT_IV_ERR_NOT_AVAILABLE")));
             }
             return item;
         }
@@ -504,12 +505,14 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                 List<TpsControl_DataItem> dataitems = CreateDataControls(j);
 
                 //Creating the panels
-                int nPanels = dataitems.Count / MAX_NUMBER_OF_FIELDS_PER_PAGE + 1;
+                int nPanels = (dataitems.Count + MAX_NUMBER_OF_FIELDS_PER_PAGE - 1) / MAX_NUMBER_OF_FIELDS_PER_PAGE;
                 nPanels = (nPanels > MAX_NUMBER_OF_PAGES) ? MAX_NUMBER_OF_PAGES : nPanels;
                 
                 // Old panels are cleared only after the new controls have been created.
                 ClearDataItemPanels();
                 _dataItemPanels = new Panel[nPanels];
+                // A new set of items starts at its first page.
+                _activePage = 0;
                 for (int i = 0; i < nPanels; ++i)
                 {
                     Panel panel = new Panel();

@@ -1551,9 +1551,11 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                         position.X = 0;
                         position.Y = 0;
                         // In results-only mode the data view and list fill the whole 634x242
-                        // panel. The camera display is not moved here.
+                        // panel. The camera display is not moved here, only sent behind them
+                        // (under Mono a view that had zero size is not raised above it again).
                         size.Width = panel_PlaceHolder.Width;
                         size.Height = panel_PlaceHolder.Height;
+                        _cnxHmiDisplay.SendToBack();
                         break;
                     case ViewMode.ImageAndResults:
                         panel_PlaceHolder.Size = new Size(634, 242);

@@ -77,6 +77,21 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
         public bool Multiline { get; set; }
 
         public bool WordWrap { get; set; }
+
+        /// <summary>
+        /// Draws the text even when the label is a little lower than the font's line, as the
+        /// pendant does (a Mono Label then draws nothing, e.g. 16 pixels for TpsFont.Font10b).
+        /// </summary>
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            TextFormatFlags flags = TextFormatFlags.WordBreak;
+            int align = (int)TextAlign;
+            if ((align & 0x222) != 0) flags |= TextFormatFlags.HorizontalCenter;
+            else if ((align & 0x444) != 0) flags |= TextFormatFlags.Right;
+            if ((align & 0x070) != 0) flags |= TextFormatFlags.VerticalCenter;
+            else if ((align & 0x700) != 0) flags |= TextFormatFlags.Bottom;
+            TextRenderer.DrawText(e.Graphics, Text, Font, ClientRectangle, Enabled ? ForeColor : SystemColors.GrayText, flags);
+        }
     }
 
     public class Button : System.Windows.Forms.Button
@@ -297,6 +312,26 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
                     }
                 }
                 SelectedIndex = index;
+            }
+        }
+
+        /// <summary>
+        /// Index 0 of an empty list selects nothing and still raises SelectedIndexChanged, as the
+        /// pendant's combo does (a WinForms ComboBox throws).
+        /// </summary>
+        public new int SelectedIndex
+        {
+            get { return base.SelectedIndex; }
+            set
+            {
+                if (value == 0 && Items.Count == 0)
+                {
+                    OnSelectedIndexChanged(EventArgs.Empty);
+                }
+                else
+                {
+                    base.SelectedIndex = value;
+                }
             }
         }
 
