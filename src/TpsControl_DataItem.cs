@@ -251,13 +251,14 @@ namespace DRAVEVIO.Robotics.IntegratedVision
     {
         /// <summary>
         /// The field is set after the base constructor has already subscribed and shown the whole
-        /// value, so the first field-only text appears only on the next change.
+        /// value, so the field's text is shown again once the index is known.
         /// </summary>
         private int _index = -1;
         public TpsControl_RecordDataItem(Control root, string label, string[] scope, int index)
             : base(root, label, scope)
         { 
             this._index = index;
+            Data_ValueChangedEx(this, EventArgs.Empty);
         }
 
         protected override void Data_ValueChangedEx(object sender, EventArgs e)

@@ -116,7 +116,7 @@ namespace IntegratedVision.Tests
             Directory.CreateDirectory(Path.Combine(Home, "IV"));
             File.WriteAllText(Path.Combine(Home, "IV", "IVSetup.xml"),
                 "<ViewItems><Cameras><Camera Name=\"Camera1\"><Jobs><Job Name=\"Assembly\"><JobData>" +
-                "<DataItem Index=\"1\" IsLabel=\"true\"><Text>Assembly data</Text></DataItem>" +
+                "<DataItem Index=\"0\" IsLabel=\"true\"><Text>Assembly data</Text></DataItem>" +
                 "</JobData></Job></Jobs></Camera></Cameras></ViewItems>");
             using (var form = OpenOperator())
             {
