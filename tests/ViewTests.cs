@@ -20,9 +20,15 @@ namespace IntegratedVision.Tests
             {
                 Assert.True(((ITpsViewSetup)view).Install(null, "IntegratedVisionInstaller"));
                 Assert.True(Directory.Exists(Path.Combine(Home, "IV")));
+                File.WriteAllText(EulaFile, "Licence terms.");
                 Assert.True(((ITpsViewSetup)view).Install(null, "IntegratedVisionInstaller"));
                 Assert.Null(Get<TpsForm_Eula>(view, "_eulaForm"));
                 Assert.Null(Get<TpsForm_Operator>(view, "_operatorForm"));
+                ((ITpsViewSetup)view).Uninstall();
+
+                // Without a reachable controller Install fails.
+                Environment.SetEnvironmentVariable("IV_CONTROLLER_DIR", Path.Combine(Folder, "none"));
+                Assert.False(((ITpsViewSetup)view).Install(null, "IntegratedVisionInstaller"));
                 ((ITpsViewSetup)view).Uninstall();
             }
         }
