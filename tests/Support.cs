@@ -19,7 +19,7 @@ namespace IntegratedVision.Tests
         {
             string samples = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample");
             Folder = Path.Combine(Path.GetTempPath(), "iv-tests", Guid.NewGuid().ToString("N"));
-            Copy(Path.Combine(samples, "controller"), ControllerFolder);
+            Program.CopyFolder(Path.Combine(samples, "controller"), ControllerFolder);
             File.Copy(Path.Combine(samples, "cameras", "network.txt"), Path.Combine(Folder, "network.txt"));
             Environment.SetEnvironmentVariable("IV_CONTROLLER_DIR", ControllerFolder);
             Environment.SetEnvironmentVariable("IV_CAMERA_NETWORK", Path.Combine(Folder, "network.txt"));
@@ -113,15 +113,6 @@ namespace IntegratedVision.Tests
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                 form.Dispose();
             Application.DoEvents();
-        }
-
-        static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from))
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-            foreach (string folder in Directory.GetDirectories(from))
-                Copy(folder, Path.Combine(to, Path.GetFileName(folder)));
         }
     }
 }
