@@ -40,9 +40,7 @@ namespace IntegratedVision.Tests
         {
             var service = new TpsForm_Service();
             service.ShowMe(null);
-            var list = Get<TpsListView>(service, "listView_ServiceOptions");
-            list.Items[1].Selected = true;
-            Call(list, "OnItemActivate", EventArgs.Empty);
+            Activate(Get<TpsListView>(service, "listView_ServiceOptions"), 1);
             return Get<TpsForm_ViewCameraImage>(service, "ViewCameraForm");
         }
 

@@ -75,7 +75,7 @@ namespace IntegratedVision.Tests
         {
             if (text != null)
                 ((AlphaPad)dialog).SelectedText = text;
-            Click(dialog.Menu.MenuItems.Cast<MenuItem>().First(m => m.Text == button));
+            Click(dialog, button);
         }
 
         static string[] Entries(ComboBox combo)

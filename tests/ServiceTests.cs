@@ -85,7 +85,7 @@ namespace IntegratedVision.Tests
             Select(form, 0);
             var pad = Define(form);
             pad.SelectedText = "Other";
-            Click(pad.Menu.MenuItems.Cast<MenuItem>().First(i => i.Text == "Cancel"));
+            Click(pad, "Cancel");
             Assert.Equal(before, SioCfg);
             Assert.Equal("Camera1|00:D0:24:11:22:01|127.0.0.11", Rows(form)[0]);
             Assert.Null(MessageBoxWith("Warm restart"));
@@ -212,15 +212,8 @@ namespace IntegratedVision.Tests
         static void Type(DRAVEVIO.Robotics.Tps.Windows.Forms.AlphaPad pad, string text)
         {
             pad.SelectedText = text;
-            Click(pad.Menu.MenuItems.Cast<MenuItem>().First(i => i.Text == "OK"));
+            Click(pad, "OK");
             Assert.False(pad.Visible);
-        }
-
-        static void Activate(TpsListView list, int row)
-        {
-            list.Items[row].Selected = true;
-            Call(list, "OnItemActivate", EventArgs.Empty);
-            Application.DoEvents();
         }
     }
 }

@@ -80,6 +80,20 @@ namespace IntegratedVision.Tests
             Application.DoEvents();
         }
 
+        /// <summary>Clicks the item of a dialog's menu that has this text (OK, Cancel, ...).</summary>
+        protected static void Click(Form dialog, string item)
+        {
+            Click(dialog.Menu.MenuItems.Cast<MenuItem>().First(m => m.Text == item));
+        }
+
+        /// <summary>Activates a list row, as a tap on a selected row does.</summary>
+        protected static void Activate(ListView list, int row)
+        {
+            list.Items[row].Selected = true;
+            Call(list, "OnItemActivate", EventArgs.Empty);
+            Application.DoEvents();
+        }
+
         /// <summary>The open message box whose text contains the words, or null.</summary>
         protected static Form MessageBoxWith(string text)
         {
