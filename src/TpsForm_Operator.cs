@@ -703,6 +703,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             MainMenu.MenuItems.Add(menuItem_ViewMode);
             MainMenu.MenuItems.Add(menuItem_Recorder);
             MainMenu.MenuItems.Add(menuItem_Data);
+            MainMenu.MenuItems.Add(menuItem_Close);
             Size = new Size(640, 390);
             Text = ResourceManager.Instance.GetString("OPTIV_TXT_OPERATOR_VIEW_TITLE");
             panel_PlaceHolder.ResumeLayout(false);

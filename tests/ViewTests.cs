@@ -75,7 +75,7 @@ namespace IntegratedVision.Tests
             Assert.True(op.Visible);
             Assert.True(Pump(() => display.ConnectionState == CnxConnectionState.Connected));
 
-            Click(Get<MenuItem>(op, "menuItem_Close"));
+            Click(op, "Close");
             Assert.True(Pump(() => display.ConnectionState == CnxConnectionState.Disconnected));
             Assert.False(op.Visible);
             Assert.Equal(new[] { "Operator", "Service" }, new[] { Get<Control>(view, "_lblOperatorView").Text, Get<Control>(view, "_lblServiceOptions").Text });
