@@ -1374,10 +1374,10 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                     // whatever the current job is.
                     item.Text = String.Format("({0} - Disconnected)", name);
                 }
-                else if (!string.IsNullOrEmpty(CurrentJob))
+                else if (!string.IsNullOrEmpty(CurrentJob) && item == comboBox_CameraSelection.SelectedItem)
                 {
-                    // Every connected camera gets the current job name appended, not only the
-                    // selected one.
+                    // Only the selected camera gets the current job name appended, as in the
+                    // CurrentJob setter.
                     item.Text = String.Format("{0} - ({1})", name, _currentJob);
                 }
                 else

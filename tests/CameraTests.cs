@@ -128,6 +128,7 @@ namespace IntegratedVision.Tests
                 WriteNetwork(t => string.Join("\n", t.Split('\n').Where(l => !l.StartsWith("127.0.0.11"))));
                 CameraNetworkHelper.Instance.Refresh();
                 Assert.True(Pump(() => Entries(form)[0] == "(Camera1 - Disconnected)"));
+                Assert.Equal("Camera2", Entries(form)[1]);
                 Assert.Equal("(Camera3 - Disconnected)", Entries(form)[2]);
             }
         }
