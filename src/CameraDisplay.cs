@@ -194,7 +194,8 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                         if (_resultsQueueService != null)
                             _resultsQueueService.FrozenChanged -= new EventHandler(ResultsQueueService_FrozenChanged);
 
-                        ChangeJobService.ActiveJobNameChanged -= new EventHandler(ChangeJobService_ActiveJobChanged);
+                        if (ChangeJobService != null)
+                            ChangeJobService.ActiveJobNameChanged -= new EventHandler(ChangeJobService_ActiveJobChanged);
 
                        
                     }
@@ -235,7 +236,8 @@ namespace DRAVEVIO.Robotics.IntegratedVision
         void CameraDisplay_Click(object sender, EventArgs e)
         {
             int time = Environment.TickCount;
-            if (time < (_tick + FILTER_TIME))
+            // The difference is taken unsigned, so it holds when TickCount wraps to negative.
+            if ((uint)(time - _tick) < FILTER_TIME)
                 return;
 
             _tick = time;
@@ -340,7 +342,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             _activeCam = cam;
 
             // The SDK takes the connection as "address,login,password"; a forced connect adds
-            // ",1".
+            // ",1" and is the only connect made.
             string connectString = cam.IPAddress + "," + cam.Login + "," + cam.PassWord;
             string tempconnectString = connectString;
             // The logged form masks the password as "***" so it does not reach the trace.
@@ -351,6 +353,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                 tempconnectString += ",1";
                 NetTrace.Write("Connecting to camera with ConnectString: " + logConnectString + ",1\n");
                 Connect(tempconnectString);
+                return;
             }
 
             NetTrace.Write("Connecting to camera with ConnectString: " + logConnectString + "\n");
@@ -668,10 +671,10 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             }
             else if (Live == true)
             {
-                GTPUMessageBox.Show(_messageBoxParent, null, _failToRunLiveMsgBox_Message, _failToRunLiveMsgBox_Header, MessageBoxIcon.Information, MessageBoxButtons.OK);
+                GTPUMessageBox.Show(MessageBoxParent, null, _failToRunLiveMsgBox_Message, _failToRunLiveMsgBox_Header, MessageBoxIcon.Information, MessageBoxButtons.OK);
             }
 
-            if (_liveService.LiveAcquisition == CnxCondition.True)
+            if (_liveService != null && _liveService.LiveAcquisition == CnxCondition.True)
                 return true;
             return false;
         }

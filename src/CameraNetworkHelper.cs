@@ -472,7 +472,8 @@ namespace DRAVEVIO.Robotics.IntegratedVision
     private void OnNetworkMonitorHostsChanged(object sender, EventArgs e)
     {
       // only update connected cameras for efficiency reason. Configured cameras do not change regularly...
-      Update(false);
+      // The first time, before any list is built, the update is a full one.
+      Update(_AllCameras == null);
 
       if (ConnectedCamerasChanged != null)
         ConnectedCamerasChanged(sender, e);

@@ -28,9 +28,9 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 
 			menuItem_Close.Click += new System.EventHandler( this.menuItem_Close_Click );
 
-			tpsLabel_CamData_IP_Value.Text = Cam.IPAddress;
-			tpsLabel_CamData_MAC_Value.Text = Cam.MACAddress;
-			tpsLabel_CamData_Name_Value.Text = Cam.Name;
+			tpsLabel_CamData_IP_Value.Title = Cam.IPAddress;
+			tpsLabel_CamData_MAC_Value.Title = Cam.MACAddress;
+			tpsLabel_CamData_Name_Value.Title = Cam.Name;
 
 			_cnxHmiDisplay.MessageBoxParent = this;
 			_cnxHmiDisplay.DisplayType = DisplayCharacteristic.LiveView;

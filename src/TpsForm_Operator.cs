@@ -805,7 +805,8 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                                 int count = Convert.ToInt32(val);
                                 // The timestamp moves on only when the camera's inspection count
                                 // goes up. Repeated or re-sent results with the same or a lower
-                                // count leave the shown time unchanged.
+                                // count leave the shown time unchanged; each connection starts
+                                // counting again (OnConnected).
                                 if (_lastInspectionCount < count)
                                 {
                                     _lastInspectionCount = count;
@@ -1405,6 +1406,9 @@ namespace DRAVEVIO.Robotics.IntegratedVision
         {
             try
             {
+                // Another camera, or the same one restarted, counts its inspections from its own
+                // start.
+                _lastInspectionCount = 0;
                 if (_cnxHmiDisplay != null)
                 {
                     var insight = (CvsInSight)_cnxHmiDisplay.GetService(typeof(CvsInSight));

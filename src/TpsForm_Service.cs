@@ -89,7 +89,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                         }
                         if (menuItem_Close != null)
                         {
-                            menuItem_Close.Click += new EventHandler(this.menuItem_Close_Click);
+                            menuItem_Close.Click -= new EventHandler(this.menuItem_Close_Click);
                             menuItem_Close.Dispose();
                             menuItem_Close = null;
                         }              

@@ -93,6 +93,7 @@ namespace IntegratedVision.Tests
             var states = new List<string>();
             using (var form = OpenOperator(states))
             {
+                Assert.True(Pump(() => Convert.ToInt32(Service<ICnxResultsService>(form).GetValue("Job.Inspection_Count")) >= 8));
                 states.Clear();
                 Choose(form, 2);
                 Assert.True(Pump(() => states.Any(s => s.StartsWith("Disconnected"))));
@@ -105,6 +106,11 @@ namespace IntegratedVision.Tests
                 Assert.Equal(new[] { "Camera1", "Camera2 - (Calib)", "Camera3" }, Entries(form));
                 Assert.Equal("-", Block(form));
                 Assert.False(Led(form));
+
+                // Camera2 counts from its own start, below Camera1's count, and the time follows it.
+                string time = Text(form, "_timeLabel");
+                WriteNetwork(t => t.Replace("Calib     | offline", "Calib     | online"));
+                Assert.True(Pump(() => Text(form, "_timeLabel") != time, 2000));
             }
         }
 
@@ -291,9 +297,13 @@ namespace IntegratedVision.Tests
                 Assert.True(Pump(() => MessageBoxWith(InUse) != null));
                 Assert.Equal(CnxConnectionState.Disconnected, Display(form).ConnectionState);
 
+                var connects = new List<string>();
+                Display(form).ConnectionStateChanged += (s, e) => connects.Add(Display(form).ConnectionState.ToString());
                 Press(MessageBoxWith(InUse), "OK");
                 Assert.True(Pump(() => Display(form).ConnectionState == CnxConnectionState.Connected && states.Count == 2));
+                Application.DoEvents();
                 Assert.Equal(new[] { "ConnectionLost:-", "Disconnected:Not connected" }, states);
+                Assert.Equal(new[] { "Connecting", "LOGGINGON", "Connected" }, connects);
                 Assert.Equal("PartCheck", Display(form).ChangeJobService.ActiveJobName);
                 Assert.Null(MessageBoxWith(InUse));
             }
@@ -314,6 +324,9 @@ namespace IntegratedVision.Tests
                 Assert.Equal("-", Block(operatorView));
                 Assert.Equal(CnxConnectionState.Disconnected, Display(form).ConnectionState);
                 Assert.Null(MessageBoxWith(InUse));
+
+                Click(Menu(form, "menuItem_LiveVideo"));
+                Assert.False(Menu(form, "menuItem_LiveVideo").Checked);
             }
         }
     }
