@@ -614,6 +614,10 @@ namespace DRAVEVIO.Robotics.IntegratedVision
     {
       if (_viewItems != null)
       {
+        // The placeholders are dropped from a copy, so the shown list keeps one item a slot and
+        // list position stays equal to Index for the moves that follow.
+        var shownItems = _dataItems;
+        _dataItems = new List<DataItem>(shownItems);
         UpdateData();
 
         using (var controller = new Controller())
@@ -646,9 +650,10 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             camera.Jobs.Add(job);
           }
 
-          // The job takes the live list, not a copy, so later edits in this control change the
-          // job's data too.
+          // The job takes the items without placeholders; they are the shown items, so later
+          // edits in this control change the job's data too.
           job.Data = _dataItems;
+          _dataItems = shownItems;
 
           return _viewItems.SaveSettings();
         }
@@ -770,7 +775,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
         wnd = new AlphaPad();
         wnd.Text = item.FieldName;
         wnd.Closed += new EventHandler(AlphaPad_Closed);
-        wnd.SelectedText = item.FieldName;
+        wnd.SelectedText = item.Text;
 
         wnd.ShowMe(_rootControl);
       }

@@ -328,6 +328,9 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                             _recordFieldComboBox.Dispose();
                             _recordFieldComboBox = null;
                         }
+
+                        // The combo boxes' font belongs to this control.
+                        COMBOBOX_FONT.Dispose();
                     }
                 }
                 catch (Exception e)
@@ -460,7 +463,14 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                             _dataTypeComboBox.SelectedItem = cboItem;
                         }
                         PopulateVariableCombo();
-                        _variableComboBox.SelectedItem = rapidData.Name;
+                        // Variable entries are ComboBoxItem objects too, matched on their text.
+                        foreach (ComboBoxItem proxyItem in _variableComboBox.Items)
+                        {
+                            if (proxyItem.Text == rapidData.Name)
+                            {
+                                _variableComboBox.SelectedItem = proxyItem;
+                            }
+                        }
                         PopulateRecordDataCombo();
                         _recordFieldComboBox.SelectedItem = item.FieldName;
                         // The item's label is kept unless the label button changes it.
@@ -615,7 +625,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                     foreach (var symbol in rapidSymbols)
                     {
                         // If selected module is not "all", only select variables for selected module.
-                        if (_moduleComboBox.SelectedIndex <= 0 || (_moduleComboBox.SelectedIndex > 0 && symbol.Url.Contains(moduleName)))
+                        if (_moduleComboBox.SelectedIndex <= 0 || (_moduleComboBox.SelectedIndex > 0 && symbol.Scope[1] == moduleName))
                         {
                             // In "all" mode the key also shows the module, taken from Scope[1].
                             // For a type "num" in module "MainModule" this gives "num" padded to
@@ -663,7 +673,11 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                         rapidTask.Dispose();
                     }
                     // This runs even after a caught error, and it cascades into the variable list.
-                    _dataTypeComboBox.SelectedIndex = 0;
+                    // A module that declares no data leaves the list empty, with nothing to select.
+                    if (_dataTypeComboBox.Items.Count > 0)
+                    {
+                        _dataTypeComboBox.SelectedIndex = 0;
+                    }
                 }
             }
         }
@@ -778,8 +792,8 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                                 // Hide controls to indicate that rapid data type is not user-defined.
                                 _recordFieldComboBox.Visible = false;
                                 _recordFieldLabel.Visible = false;
-                                // The return still runs the finally block below, which sets the
-                                // index on the hidden, emptied field list.
+                                // The return still runs the finally block below, which fills
+                                // Value for the whole variable, as the field list is empty.
                                 return;
                             }
 
@@ -816,8 +830,15 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             finally
             {
                 // Setting index 0 fires RecordDataSelected_IndexChanged, which is what first
-                // creates and fills Value.
-                _recordFieldComboBox.SelectedIndex = 0;
+                // creates and fills Value. Without fields it is called directly.
+                if (_recordFieldComboBox.Items.Count > 0)
+                {
+                    _recordFieldComboBox.SelectedIndex = 0;
+                }
+                else
+                {
+                    RecordDataSelected_IndexChanged(_recordFieldComboBox, EventArgs.Empty);
+                }
             }
         }
 

@@ -454,7 +454,8 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             {
                 for (int i = 0; i < _dataItemPanels.Length; ++i)
                 {
-                    foreach (Control control in _dataItemPanels[i].Controls)
+                    // A copy is walked, since the items are removed from the panel on the way.
+                    foreach (Control control in new System.Collections.ArrayList(_dataItemPanels[i].Controls))
                     {
                         if (control is TpsControl_DataItem)
                         {
@@ -541,6 +542,11 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                     }
                     Controls.Add(panel);
                     _dataItemPanels[i] = panel;
+                }
+                // Items past the last page are never shown, so they are let go at once.
+                for (int k = nPanels * MAX_NUMBER_OF_FIELDS_PER_PAGE; k < dataitems.Count; ++k)
+                {
+                    dataitems[k].Dispose();
                 }
                 ShowPage();
             }

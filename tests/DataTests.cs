@@ -213,6 +213,10 @@ namespace IntegratedVision.Tests
             Assert.Equal(2, xml.Split(new[] { "<DataItem " }, 0).Length - 1);
             Assert.DoesNotContain("Old", xml);
             Assert.Equal(new[] { "", "Vision", "counter=12.35" }, Rows(op));
+            Press(list, 2, "_upButton");
+            Assert.Equal(new[] { "0: ", "1: Data: T_ROB1 - MainModule - counter", "2: Label: Vision" }, Slots(list, 3));
+            Click(save);
+            Assert.Equal(new[] { "", "counter=12.35", "Vision" }, Rows(op));
             Click(Get<MenuItem>(settings, "_closeMenuItem"));
             Assert.False(settings.Visible);
         }
@@ -266,13 +270,16 @@ namespace IntegratedVision.Tests
         [Fact]
         public void DataSelectionFillsEachLevelFromTheOneBeforeAndReselectsAnItem()
         {
+            SetRapid("\nENDTASK", "\n  MODULE Spare\n  ENDMODULE\nENDTASK");
             using (var op = new TpsForm_Operator(true))
             using (var pad = new DataSelectionPad(op, new DataItem { IsLabel = true, Text = "" }))
             {
                 pad.ShowMe(op);
                 Assert.Equal(new[] { "T_ROB1" }, Entries(Combo(pad, "_taskComboBox")));
-                Assert.Equal(new[] { "All", "MainModule", "VisionData" }, Entries(Combo(pad, "_moduleComboBox")));
+                Assert.Equal(new[] { "All", "MainModule", "Spare", "VisionData" }, Entries(Combo(pad, "_moduleComboBox")));
                 Assert.Contains("partdata (MainModule)", Entries(Combo(pad, "_dataTypeComboBox")).Select(e => string.Join(" ", e.Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries))));
+                Select(Combo(pad, "_moduleComboBox"), "Spare");
+                Assert.Empty(Entries(Combo(pad, "_dataTypeComboBox")));
                 Select(Combo(pad, "_moduleComboBox"), "VisionData");
                 Assert.Equal(new[] { "bool", "num", "partdata", "string" }, Entries(Combo(pad, "_dataTypeComboBox")));
                 Select(Combo(pad, "_dataTypeComboBox"), "partdata");
@@ -289,18 +296,19 @@ namespace IntegratedVision.Tests
                 Assert.False(Combo(pad, "_recordFieldComboBox").Visible);
                 Assert.Equal("RAPID/T_ROB1/VisionData/score", pad.Value.VariableName);
 
-                var item = new DataItem { Text = "Angle", VariableName = "RAPID/T_ROB1/MainModule/lastPart", FieldName = "y" };
+                var item = new DataItem { Text = "Angle", VariableName = "RAPID/T_ROB1/VisionData/part1", FieldName = "y" };
                 var again = new DataSelectionPad(op, item);
                 again.ShowMe(op);
-                Assert.Equal(new[] { "T_ROB1", "MainModule", "partdata", "lastPart", "y" },
+                Assert.Equal(new[] { "T_ROB1", "VisionData", "partdata", "part1", "y" },
                     new[] { "_taskComboBox", "_moduleComboBox", "_dataTypeComboBox", "_variableComboBox", "_recordFieldComboBox" }.Select(c => Combo(again, c).Text));
                 Assert.Equal("Angle", again.Value.Text);
+                Assert.Equal("RAPID/T_ROB1/VisionData/part1", again.Value.VariableName);
                 Get<Button>(again, "_labelButton").PerformClick();
                 var keyboard = Open<AlphaPad>();
                 Assert.Equal("Angle", keyboard.SelectedText);
-                Choose(keyboard, "OK", "Y of last part");
-                Assert.Equal("Y of last part", Get<Label>(again, "_valueLabel").Text);
-                Assert.Equal("Y of last part", again.Value.Text);
+                Choose(keyboard, "OK", "Y of part1");
+                Assert.Equal("Y of part1", Get<Label>(again, "_valueLabel").Text);
+                Assert.Equal("Y of part1", again.Value.Text);
                 Assert.Equal("y", again.Value.FieldName);
             }
         }

@@ -297,44 +297,6 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
             DrawMode = DrawMode.OwnerDrawFixed;
         }
 
-        /// <summary>Setting a string also selects the entry that shows that text.</summary>
-        public new object SelectedItem
-        {
-            get { return base.SelectedItem; }
-            set
-            {
-                int index = Items.IndexOf(value);
-                for (int i = 0; index < 0 && value is string && i < Items.Count; i++)
-                {
-                    if (GetItemText(Items[i]) == (string)value)
-                    {
-                        index = i;
-                    }
-                }
-                SelectedIndex = index;
-            }
-        }
-
-        /// <summary>
-        /// Index 0 of an empty list selects nothing and still raises SelectedIndexChanged, as the
-        /// pendant's combo does (a WinForms ComboBox throws).
-        /// </summary>
-        public new int SelectedIndex
-        {
-            get { return base.SelectedIndex; }
-            set
-            {
-                if (value == 0 && Items.Count == 0)
-                {
-                    OnSelectedIndexChanged(EventArgs.Empty);
-                }
-                else
-                {
-                    base.SelectedIndex = value;
-                }
-            }
-        }
-
         /// <summary>The Value of the selected ComboBoxItem.</summary>
         public new object SelectedValue
         {
