@@ -141,7 +141,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 
             // Setup eula textbox
             this._textBox = new DRAVEVIO.Robotics.Tps.Windows.Forms.TextBox();
-            // The width is derived from the form width set at 116: 640 - 2*30 = 580 pixels, which
+            // The width is derived from the form width set above: 640 - 2*30 = 580 pixels, which
             // centres the box horizontally.
             this._textBox.Size = new Size(this.Width - (X_TEXTBOX_PADDING * 2), TEXTBOX_HEIGHT);
             this._textBox.Location = new Point(X_TEXTBOX_PADDING, y);
@@ -166,7 +166,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             this._okMenuItem.Image = null;
             this._okMenuItem.ImageSelected = null;
             // Both menu items use Index 1. What sets their order is the order in which they are
-            // added at 193-194, with DockToRight pushing Cancel to the right side.
+            // added below, with DockToRight pushing Cancel to the right side.
             this._okMenuItem.Index = 1;
             this._okMenuItem.Pressed = false;
             this._okMenuItem.Text = ResourceManager.Instance.GetString("OPTIV_TXT_ACCEPT");

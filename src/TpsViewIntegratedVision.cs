@@ -29,7 +29,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
     {
         /// <summary>
         /// This extra address and subnet mask are added to the pendant network adapter during
-        /// Install, and removed in Uninstall using the context saved at 1025.
+        /// Install, and removed in Uninstall using the context that SetupExtraFPAddress saves.
         /// </summary>
         private const string IV_EXTRA_IP_ADDRESS = "192.168.125.250";
         private const string IV_SUBNET = "255.255.255.0";
@@ -122,7 +122,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
         /// <summary>
         /// Width of pic + label in pixel.
         /// </summary>
-        private int _iconWidth = 96;
+        private int _iconWidth = BUTTON_WIDTH;
 
         /// <summary>
         /// The context to remember for later uninstall of this view.
@@ -194,28 +194,28 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             catch (Exception e)
             {
                 // Draw text indicating something is wrong with installation.
-                TpsLabel _failGuide = new TpsLabel();
+                TpsLabel failGuide = new TpsLabel();
 
-                _failGuide.Size = new Size(BANNER_WIDTH+10, 300);
-                _failGuide.BackColor = Color.LightSteelBlue;
-                _failGuide.Location = new Point(50, 50);
-                _failGuide.Font = TpsFont.Font14b;
-                _failGuide.Text =
+                failGuide.Size = new Size(BANNER_WIDTH+10, 300);
+                failGuide.BackColor = Color.LightSteelBlue;
+                failGuide.Location = new Point(50, 50);
+                failGuide.Font = TpsFont.Font14b;
+                failGuide.Text =
                     "Integrated Vision." +
                     "\n An unexpected error occurred while starting up." +
                     "\n\nClose view and check Integrated Vision installation." +
                     "\n\nError message: " +
                     e.ToString();
-                _failGuide.TextAlignment = ContentAlignment.TopCenter;
-                _failGuide.WordWrap = true;
-                _failGuide.Multiline = true;
+                failGuide.TextAlignment = ContentAlignment.TopCenter;
+                failGuide.WordWrap = true;
+                failGuide.Multiline = true;
 
                 _introPanel = new Panel();
                 _introPanel.Size = new Size(640, 390);
                 _introPanel.Location = new Point(0, 0);
                 _introPanel.BackColor = Color.White;
 
-                _introPanel.Controls.Add(_failGuide);
+                _introPanel.Controls.Add(failGuide);
                 this.MainPanel.Controls.Add(_introPanel);
                 _introPanel.BringToFront();
             }
@@ -445,8 +445,6 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             // Install order: add the extra IP address, create the network helper, make sure
             // $HOME/IV exists, and only then show the licence. Any exception makes Install return
             // false.
-            bool succeeded;
-
             try
             {
                 SetupExtraFPAddress();
@@ -477,7 +475,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                 }
 
                 // Are we called from the installer
-                if (data is string && (data as string) == "IntegratedVisionInstaller")
+                if ((data as string) == "IntegratedVisionInstaller")
                 {
                     // Do not show EULA since it has been shown in installer program
                     return true;
@@ -486,9 +484,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                 // Show Eula, if it is not accepted view Eula will be closed
                 DoEula();
 
-                succeeded = true;
-
-                return succeeded;
+                return true;
             }
             catch (Exception ex)
             {
