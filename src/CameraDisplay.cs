@@ -344,15 +344,13 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             // The SDK takes the connection as "address,login,password"; a forced connect adds
             // ",1" and is the only connect made.
             string connectString = cam.IPAddress + "," + cam.Login + "," + cam.PassWord;
-            string tempconnectString = connectString;
             // The logged form masks the password as "***" so it does not reach the trace.
             string logConnectString = cam.IPAddress + "," + cam.Login + ",***";
 
             if (forceConnect)
             {
-                tempconnectString += ",1";
                 NetTrace.Write("Connecting to camera with ConnectString: " + logConnectString + ",1\n");
-                Connect(tempconnectString);
+                Connect(connectString + ",1");
                 return;
             }
 
@@ -470,7 +468,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                 }
                 else
                 {
-                    NetTrace.Write("CameraDisplay::OnConnected: _queueResultService == null\n");
+                    NetTrace.Write("CameraDisplay::OnConnected: _resultsQueueService == null\n");
                 }
 
 
@@ -653,13 +651,13 @@ namespace DRAVEVIO.Robotics.IntegratedVision
         /// online shows a message instead. The return value is the acquisition state read back, not
         /// the state requested.
         /// </summary>
-        public bool SetLive(bool Live)
+        public bool SetLive(bool live)
         {
             if (OnlineOfflineService.IsOnline == CnxCondition.False)
             {
                 if (_liveService != null)
                 {
-                    if (Live == true)
+                    if (live)
                     {
                         _liveService.LiveAcquisition = CnxCondition.True;
                     }
@@ -669,7 +667,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                     }
                 }
             }
-            else if (Live == true)
+            else if (live)
             {
                 GTPUMessageBox.Show(MessageBoxParent, null, _failToRunLiveMsgBox_Message, _failToRunLiveMsgBox_Header, MessageBoxIcon.Information, MessageBoxButtons.OK);
             }
@@ -718,7 +716,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                 return false;
             if (!_resultsQueueService.IsFrozen)
                 return false;
-            Cognex.Cnx.ComponentModel.ICnxTaskResult[] results = _resultsQueueService.GetStatus();
+            ICnxTaskResult[] results = _resultsQueueService.GetStatus();
             if (results == null || results.Length <= 0)
                 return false;
             try

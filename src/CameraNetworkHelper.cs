@@ -27,7 +27,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
     const string CONFIG_VALUE_TRP = "TCPIPSER";
     const string CONFIG_VALUE_TYPE = "CAMERA";
     #endregion
-    #region Member vairables
+    #region Member variables
     private static CameraNetworkHelper _instance;
     private CvsNetworkMonitor NetworkMonitor;
     private DRAVEVIO.Robotics.Dcl.Cfg.Cfg CfgHelper;
@@ -130,7 +130,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
       get
       {
         Update();
-        return _ConfiguredCameras; ;
+        return _ConfiguredCameras;
       }
       set
       {
@@ -357,21 +357,21 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 
     }
 
-    private string GetMACFromName(string CameraName)
+    private string GetMACFromName(string cameraName)
     {
       foreach (CameraInfo cam in _ConfiguredCameras)
       {
-        if (cam.Name == CameraName)
+        if (cam.Name == cameraName)
           return cam.MACAddress;
       }
       return ("");
     }
 
-    private string GetNameFromMAC(string CameraMAC)
+    private string GetNameFromMAC(string cameraMAC)
     {
       foreach (CameraInfo cam in _ConfiguredCameras)
       {
-        if (cam.MACAddress == CameraMAC)
+        if (cam.MACAddress == cameraMAC)
           return cam.Name;
       }
       return ("");
@@ -451,13 +451,13 @@ namespace DRAVEVIO.Robotics.IntegratedVision
     /// Scans the network again and matches on the configured name. An empty name never matches.
     /// When nothing matches, it returns a new CameraInfo rather than null.
     /// </summary>
-    public CameraInfo GetCameraByName(string CameraName)
+    public CameraInfo GetCameraByName(string cameraName)
     {
       List<CameraInfo> connectedCameraList = GetConnectedCamerasNetworkScan();
 
       foreach (CameraInfo cam in connectedCameraList)
       {
-        if (!string.IsNullOrEmpty(cam.Name) && !string.IsNullOrEmpty(CameraName) && cam.Name == CameraName)
+        if (!string.IsNullOrEmpty(cam.Name) && !string.IsNullOrEmpty(cameraName) && cam.Name == cameraName)
           return cam;
       }
       return new CameraInfo();

@@ -1,5 +1,3 @@
-using DRAVEVIO.Robotics.Tps.Controls;
-
 namespace DRAVEVIO.Robotics.IntegratedVision;
 
 using DRAVEVIO.Robotics.Controllers;
@@ -52,13 +50,13 @@ public class TpsForm_ConfigureCamera : TpsForm
         // and before the column headers, which use its strings.
         InitializeFromResources();
 
-        ColumnHeader Name = new ColumnHeader(_sColumnHeader_Name);
-        ColumnHeader MAC = new ColumnHeader(_sColumnHeader_MAC);
-        ColumnHeader IP = new ColumnHeader(_sColumnHeader_IP);
+        ColumnHeader nameHeader = new ColumnHeader(_sColumnHeader_Name);
+        ColumnHeader macHeader = new ColumnHeader(_sColumnHeader_MAC);
+        ColumnHeader ipHeader = new ColumnHeader(_sColumnHeader_IP);
 
-        listView_Cameras.Columns.Add(Name);
-        listView_Cameras.Columns.Add(MAC);
-        listView_Cameras.Columns.Add(IP);
+        listView_Cameras.Columns.Add(nameHeader);
+        listView_Cameras.Columns.Add(macHeader);
+        listView_Cameras.Columns.Add(ipHeader);
 
         // Stretch the headers to the columns
         foreach (ColumnHeader ch in listView_Cameras.Columns)
@@ -324,7 +322,7 @@ public class TpsForm_ConfigureCamera : TpsForm
         // Raised on a thread other than the UI thread, so the list rebuild is marshalled onto it;
         // Invoke blocks the raising thread until UpdateCamList has finished.
         Invoke(new System.EventHandler(
-            (object y, System.EventArgs x) =>
+            (object s, System.EventArgs args) =>
             {
                 UpdateCamList();
             }
@@ -349,7 +347,7 @@ public class TpsForm_ConfigureCamera : TpsForm
             {
                 alphaPad_SetCameraName.SelectedText = CurrentSelectedCamInfo.Name;
             }
-            this.alphaPad_SetCameraName.ShowMe((Control)this);
+            this.alphaPad_SetCameraName.ShowMe(this);
         }
     }
 
@@ -465,7 +463,7 @@ public class TpsForm_ConfigureCamera : TpsForm
                 _identifyCameraForm = new TpsForm_IdentifyCamera(CurrentSelectedCamInfo);
             }
         }
-        _identifyCameraForm.ShowMe((Control)this);
+        _identifyCameraForm.ShowMe(this);
         this.Refresh();
     }
 
@@ -526,12 +524,12 @@ public class TpsForm_ConfigureCamera : TpsForm
     /// so that the menu options are only enabled when something is 
     /// selected.
     /// </summary>
-    /// <param name="Enable"></param>
-    internal void EnableMenuItems(bool Enable)
+    /// <param name="enable"></param>
+    internal void EnableMenuItems(bool enable)
     {
-        menuItem_Define.Enabled = Enable;
-        menuItem_Identify.Enabled = Enable;
-        menuItem_Remove.Enabled = Enable;
+        menuItem_Define.Enabled = enable;
+        menuItem_Identify.Enabled = enable;
+        menuItem_Remove.Enabled = enable;
     }
 
     /// <summary>
@@ -557,25 +555,25 @@ public class TpsForm_ConfigureCamera : TpsForm
     /// <summary>
     /// From a listview item update a camera info object
     /// </summary>
-    /// <param name="Item"></param>
-    private void CreateCamInfoFromListViewItem(ListViewItem Item)
+    /// <param name="item"></param>
+    private void CreateCamInfoFromListViewItem(ListViewItem item)
     {
-        CurrentSelectedCamInfo.Name = Item.Text;
+        CurrentSelectedCamInfo.Name = item.Text;
         // Sub-item indices follow the column order added in the constructor: 1 is the physical
         // address, 2 is the IP.
-        CurrentSelectedCamInfo.MACAddress = Item.SubItems[1].Text;
-        CurrentSelectedCamInfo.IPAddress = Item.SubItems[2].Text;
+        CurrentSelectedCamInfo.MACAddress = item.SubItems[1].Text;
+        CurrentSelectedCamInfo.IPAddress = item.SubItems[2].Text;
     }
 
     /// <summary>
     /// Requires a selected item; writes the name, physical address and IP into columns 0, 1 and 2
     /// of that row.
     /// </summary>
-    private void CreateListViewItemFromCamInfo(CameraInfo Camera)
+    private void CreateListViewItemFromCamInfo(CameraInfo camera)
     {
-        listView_Cameras.SelectedItem.Text = Camera.Name;
-        listView_Cameras.SelectedItem.SubItems[1].Text = Camera.MACAddress;
-        listView_Cameras.SelectedItem.SubItems[2].Text = Camera.IPAddress;
+        listView_Cameras.SelectedItem.Text = camera.Name;
+        listView_Cameras.SelectedItem.SubItems[1].Text = camera.MACAddress;
+        listView_Cameras.SelectedItem.SubItems[2].Text = camera.IPAddress;
     }
 
     private void InitializeFromResources()

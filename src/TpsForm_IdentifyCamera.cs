@@ -22,15 +22,15 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 		private DRAVEVIO.Robotics.Tps.Windows.Forms.TpsLabel tpsLabel_CamData_IP_Value;
 		private System.ComponentModel.IContainer components;
 
-		public TpsForm_IdentifyCamera( CameraInfo Cam )
+		public TpsForm_IdentifyCamera( CameraInfo cam )
 		{
 			InitializeComponent();
 
 			menuItem_Close.Click += new System.EventHandler( this.menuItem_Close_Click );
 
-			tpsLabel_CamData_IP_Value.Title = Cam.IPAddress;
-			tpsLabel_CamData_MAC_Value.Title = Cam.MACAddress;
-			tpsLabel_CamData_Name_Value.Title = Cam.Name;
+			tpsLabel_CamData_IP_Value.Title = cam.IPAddress;
+			tpsLabel_CamData_MAC_Value.Title = cam.MACAddress;
+			tpsLabel_CamData_Name_Value.Title = cam.Name;
 
 			_cnxHmiDisplay.MessageBoxParent = this;
 			_cnxHmiDisplay.DisplayType = DisplayCharacteristic.LiveView;
@@ -40,9 +40,9 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 
             // An empty IP address means there is nothing to connect to, so the labels still show
             // the values but the display stays unconnected.
-            if ( Cam.IPAddress != "" )
+            if ( cam.IPAddress != "" )
             {
-							_cnxHmiDisplay.Connect( Cam, false );
+							_cnxHmiDisplay.Connect( cam, false );
 			}
 		}
 		
@@ -198,9 +198,9 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 		{
 		}
 
-		private void Connect( string ConnectString )
+		private void Connect( string connectString )
 		{
-			_cnxHmiDisplay.Connect( ConnectString );
+			_cnxHmiDisplay.Connect( connectString );
 		}
 
 

@@ -130,7 +130,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 			comboBox_CameraSelection.Size = new System.Drawing.Size(208, 30);
 			comboBox_CameraSelection.TabIndex = 3;
 			comboBox_CameraSelection.Text = "";
-			comboBox_CameraSelection.SelectedIndexChanged += new System.EventHandler(combobBox_Camera_SelectedIndexChanged);
+			comboBox_CameraSelection.SelectedIndexChanged += new System.EventHandler(comboBox_Camera_SelectedIndexChanged);
 			// 
 			// menuItem_LiveVideo
 			// 
@@ -178,7 +178,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 		#endregion
 
 		
-		private void combobBox_Camera_SelectedIndexChanged( object sender, System.EventArgs e )
+		private void comboBox_Camera_SelectedIndexChanged( object sender, System.EventArgs e )
 		{
 			// Clearing the list drops the selection to -1 and raises this event; that case is
 			// skipped so no connect is tried without a camera.

@@ -280,11 +280,10 @@ namespace TpsViewIntegratedVision_Controls
 		private void button_ZoomIn_Click(object sender, System.EventArgs e)
 		{
 			_zoomIndex++;
-			// The upper bound 4 is the last index of _roiSizes, so it must change with
-			// _zoomOptions and the array length.
-			if (_zoomIndex >= 4) 
+			// The upper bound is the last index of _roiSizes.
+			if (_zoomIndex >= _zoomOptions - 1) 
 			{
-				_zoomIndex = 4;
+				_zoomIndex = _zoomOptions - 1;
 			}
 
 			DoZoom();
