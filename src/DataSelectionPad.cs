@@ -208,8 +208,6 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 			if (dialog == null) 
 				return;
 
-			EventHandler closedHandler = null;
-
 			try{
 
 				dialog.Closed -= new EventHandler(AlphaPad_Closed);
@@ -220,15 +218,12 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 					_selection.Value.Text = dialog.SelectedText;
 				}
 
-				if (closedHandler == null)
-					closedHandler = delegate(object s, EventArgs x)
-					{
-						this.Invalidate();
-					};
-
 				// Invalidate goes through Invoke, so the repaint request runs on the thread that
 				// owns this control.
-				Invoke(closedHandler);
+				Invoke((EventHandler)delegate
+				{
+					this.Invalidate();
+				});
 
 			}
 			finally

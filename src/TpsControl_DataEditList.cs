@@ -268,50 +268,50 @@ namespace DRAVEVIO.Robotics.IntegratedVision
       // border.
       _backPanel.Size = new Size(_borderPanel.Size.Width - 2, _borderPanel.Size.Height - 2);
 
-      int iLeft = MAIN_PADDING;
+      int buttonTop = MAIN_PADDING;
       // Buttons fill the back panel less padding on both sides: 167 - 14 = 153.
       int buttonWidth = _backPanel.Width - (MAIN_PADDING * 2);
 
       _upButton = new Button();
       _upButton.Size = new Size(buttonWidth, BUTTON_HEIGHT);
-      _upButton.Location = new Point(MAIN_PADDING, iLeft);
+      _upButton.Location = new Point(MAIN_PADDING, buttonTop);
       _upButton.Click += new EventHandler(UpButton_Click);
       _upButton.Text = _upString;
 
       // Each button is placed 42 + 7 = 49 pixels below the previous one, so the six buttons start
       // at 7, 56, 105, 154, 203 and 252.
-      iLeft += BUTTON_HEIGHT + 7;
+      buttonTop += BUTTON_HEIGHT + MAIN_PADDING;
       _downButton = new Button();
       _downButton.Size = new Size(buttonWidth, BUTTON_HEIGHT);
-      _downButton.Location = new Point(MAIN_PADDING, iLeft);
+      _downButton.Location = new Point(MAIN_PADDING, buttonTop);
       _downButton.Click += new EventHandler(DownButton_Click);
       _downButton.Text = _downString;
 
-      iLeft += BUTTON_HEIGHT + 7;
+      buttonTop += BUTTON_HEIGHT + MAIN_PADDING;
       _clearButton = new Button();
       _clearButton.Size = new Size(buttonWidth, BUTTON_HEIGHT);
-      _clearButton.Location = new Point(MAIN_PADDING, iLeft);
+      _clearButton.Location = new Point(MAIN_PADDING, buttonTop);
       _clearButton.Click += new EventHandler(ClearButton_Click);
       _clearButton.Text = _clearString;
       
-      iLeft += BUTTON_HEIGHT + 7;
+      buttonTop += BUTTON_HEIGHT + MAIN_PADDING;
       _labelButton = new Button();
       _labelButton.Size = new Size(buttonWidth, BUTTON_HEIGHT);
-      _labelButton.Location = new Point(MAIN_PADDING, iLeft);
+      _labelButton.Location = new Point(MAIN_PADDING, buttonTop);
       _labelButton.Click += new EventHandler(LabelButton_Click);
       _labelButton.Text = _labelString;
 
-      iLeft += BUTTON_HEIGHT + 7;
+      buttonTop += BUTTON_HEIGHT + MAIN_PADDING;
       _selectButton = new Button();
       _selectButton.Size = new Size(buttonWidth, BUTTON_HEIGHT);
-      _selectButton.Location = new Point(MAIN_PADDING, iLeft);
+      _selectButton.Location = new Point(MAIN_PADDING, buttonTop);
       _selectButton.Click += new EventHandler(SelectButton_Click);
       _selectButton.Text = _selectString;
 
-      iLeft += BUTTON_HEIGHT + 7;
+      buttonTop += BUTTON_HEIGHT + MAIN_PADDING;
       _resetButton = new Button();
       _resetButton.Size = new Size(buttonWidth, BUTTON_HEIGHT);
-      _resetButton.Location = new Point(MAIN_PADDING, iLeft);
+      _resetButton.Location = new Point(MAIN_PADDING, buttonTop);
       _resetButton.Click += new EventHandler(ResetButton_Click);
       _resetButton.Text = _resetString;
 
@@ -634,7 +634,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
           JobItem job;
           if (_rootControl.DefaultModeActive)
           {
-            job = camera.GetJob("Default");
+            job = camera.GetJob(ViewItems.DEFAULT_DATA);
           }
           else
           {
@@ -646,7 +646,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
           // name.
           if (string.IsNullOrEmpty(job.Name))
           {
-            job.Name = _rootControl.DefaultModeActive ? "Default" : _rootControl.CurrentJob;
+            job.Name = _rootControl.DefaultModeActive ? ViewItems.DEFAULT_DATA : _rootControl.CurrentJob;
             camera.Jobs.Add(job);
           }
 
@@ -683,23 +683,23 @@ namespace DRAVEVIO.Robotics.IntegratedVision
       }
 
       var camera = _viewItems.GetCamera(_rootControl.CurrentCamera);
-      var job = _rootControl.DefaultModeActive ? camera.GetJob("Default") : camera.GetJob(_rootControl.CurrentJob);
+      var job = _rootControl.DefaultModeActive ? camera.GetJob(ViewItems.DEFAULT_DATA) : camera.GetJob(_rootControl.CurrentJob);
 
       // Copies, so the padding and unsaved edits stay out of the loaded settings that the RAPID
       // data view shares.
       _dataItems = job.Data.ConvertAll(x => x.Clone());
 
       // fill all the void
-      for (int iii = 0; iii < MAX_NUMBER_OF_ITEMS; iii++)
+      for (int slot = 0; slot < MAX_NUMBER_OF_ITEMS; slot++)
       {
         // Pads the list so every slot 0..34 has an item; an item that already holds a slot keeps
         // it. Items loaded with an Index of 35 or more are kept as they are and sorted after the
         // padding.
-        if (!_dataItems.Exists(x => x.Index == iii))
+        if (!_dataItems.Exists(x => x.Index == slot))
         {
           _dataItems.Add(new DataItem
           {
-            Index             = iii,
+            Index             = slot,
             FieldName         = string.Empty,
             Text              = string.Empty,
             VariableName      = string.Empty,

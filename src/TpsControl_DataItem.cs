@@ -85,7 +85,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             // The first value is read here so the row is filled before any change event arrives.
             this._value.Text = TrimmedRapidData(this._data.Value, this._data.NameOfDataType);
 
-            SubScribeData(); // enable subscribe
+            SubscribeData(); // enable subscribe
         }
         /// <summary>
         /// A caption-only row holds no data and never subscribes, so the change handlers never run
@@ -211,23 +211,23 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                         // Values from the controller use '.' as the decimal separator, so parsing
                         // is culture-invariant; the failure is swallowed and the unformatted text
                         // is shown instead.
-                        float ConValue = float.Parse(val.ToString(), CultureInfo.InvariantCulture);
+                        float number = float.Parse(val, CultureInfo.InvariantCulture);
                         // Formatting uses the current culture with at most two decimals and at
                         // least one integer digit, e.g. 3.14159 shows as 3.14 and 0.5 as 0.5.
-                        val = string.Format("{0:#0.##}", ConValue);
+                        val = string.Format("{0:#0.##}", number);
                     }
                     catch
                     { 
                     }
                 }
 
-                return (val) ;
+                return val;
             }
             // Null data or a null type name shows as an empty value.
-            return (string.Empty);
+            return string.Empty;
         }
 
-        protected void SubScribeData()
+        protected void SubscribeData()
         {
             try
             {

@@ -478,10 +478,6 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                     }
                 }
             }
-            catch
-            {
-                throw;
-            }
             finally
             {
                 // The handlers are rehooked in finally, so a failed restore still leaves the

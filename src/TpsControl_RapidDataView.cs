@@ -502,8 +502,8 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                     }
                 }
                 // In default mode the job named "Default" is always used, whatever jobName is.
-                JobItem j = _rootControl.DefaultModeActive ? GetJobItem(cameraName, "Default") : GetJobItem(cameraName, jobName);
-                List<TpsControl_DataItem> dataitems = CreateDataControls(j);
+                JobItem job = _rootControl.DefaultModeActive ? GetJobItem(cameraName, ViewItems.DEFAULT_DATA) : GetJobItem(cameraName, jobName);
+                List<TpsControl_DataItem> dataitems = CreateDataControls(job);
 
                 //Creating the panels
                 int nPanels = (dataitems.Count + MAX_NUMBER_OF_FIELDS_PER_PAGE - 1) / MAX_NUMBER_OF_FIELDS_PER_PAGE;
@@ -526,16 +526,16 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                     panel.MouseDown += new MouseEventHandler(DataArea_MouseDown);
                     // Each page holds up to seven rows, spaced DATAITEM_HEIGHT apart below the
                     // caption area.
-                    TpsControl_DataItem[] rows = new TpsControl_DataItem[7];
-                    for (int j2 = 0; j2 < 7; ++j2)
+                    TpsControl_DataItem[] rows = new TpsControl_DataItem[MAX_NUMBER_OF_FIELDS_PER_PAGE];
+                    for (int row = 0; row < MAX_NUMBER_OF_FIELDS_PER_PAGE; ++row)
                     {
                         // Only items that fit within the created pages are placed. Anything past
                         // five pages of seven is never added to a panel.
-                        if (j2 + (i * MAX_NUMBER_OF_FIELDS_PER_PAGE) < dataitems.Count)
+                        if (row + (i * MAX_NUMBER_OF_FIELDS_PER_PAGE) < dataitems.Count)
                         {
-                            rows[j2] = (TpsControl_DataItem)dataitems[j2 + (i * 7)];
-                            rows[j2].Location = new Point(10, DATAITEM_Y_OFFSET + j2 * DATAITEM_HEIGHT);
-                            panel.Controls.Add(rows[j2]);
+                            rows[row] = dataitems[row + (i * MAX_NUMBER_OF_FIELDS_PER_PAGE)];
+                            rows[row].Location = new Point(X_LEFT_OFFSET, DATAITEM_Y_OFFSET + row * DATAITEM_HEIGHT);
+                            panel.Controls.Add(rows[row]);
                             
                         }
 
@@ -586,7 +586,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                 }
                 // Two pages are shown side by side only when the view is at least the parent panel
                 // width (PARENT_PANEL_WIDTH) and there is a second page to show.
-                if (Width >= 634 && _dataItemPanels.Length >= 2)
+                if (Width >= PARENT_PANEL_WIDTH && _dataItemPanels.Length >= 2)
                 {
                     ShowTwoPages();
                 }
@@ -610,7 +610,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             {
                 // The caption shows the 1-based active page and the page count, for example
                 // "caption - 2(3)".
-                _caption.Text = string.Format("{0} - {1}({2})", new object[] { captionString, (_activePage + 1), _dataItemPanels.Length });
+                _caption.Text = string.Format("{0} - {1}({2})", captionString, _activePage + 1, _dataItemPanels.Length);
             }
             else
             {
@@ -631,7 +631,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
         private void ShowTwoPages()
         {
             string captionString = _rootControl.DefaultModeActive ? string.Format("{0} - {1}", _captionString, _defaultDataString) : _captionString;
-            _caption.Text = string.Format("{0} - {1}({2})", new object[] { captionString, (_activePage + 1), _dataItemPanels.Length });
+            _caption.Text = string.Format("{0} - {1}({2})", captionString, _activePage + 1, _dataItemPanels.Length);
 
             if (_activePage >= 0 && _dataItemPanels.Length > _activePage && _dataItemPanels[_activePage] != null)
             {
@@ -642,7 +642,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             // The second visible page is the next one, wrapping to the first. With 3 pages and
             // page index 2 active, the right side shows page index 0.
             int page = (_activePage + 1) > (_dataItemPanels.Length - 1)? 0 : (_activePage + 1);
-            _captionSecondPage.Text = string.Format("{0}({1})", new object[] { ((page + 1)), _dataItemPanels.Length });
+            _captionSecondPage.Text = string.Format("{0}({1})", page + 1, _dataItemPanels.Length);
             _captionSecondPage.Visible = true;
             if (_dataItemPanels[page] != null)
             {

@@ -131,7 +131,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             this.SuspendLayout();
             this.AutoScaleMode = AutoScaleMode.Inherit;
 
-            this.Name = "TpsControl_DataSettings";
+            this.Name = "TpsForm_DataSettings";
             this.BackColor = Color.White;
             this.TitleBarVisible = false;
 
@@ -149,11 +149,11 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             this._caption.Text = _captionString;
 
             // Places the edit list just below the caption, which ends at 5 + 16 = 21.
-            int imgTopOffset = 29;
+            int editListTop = 29;
 
             // DATA PAGES
             this._editList = new TpsControl_DataEditList(_rootControl);
-            this._editList.Location = new Point(0, imgTopOffset);
+            this._editList.Location = new Point(0, editListTop);
             this._editList.DataChanged += new EventHandler(EditList_DataChanged);
 
             // LEFT BUTTON
@@ -162,7 +162,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             this._leftButton.BackColor = Color.White;
             this._leftButton.AllowMultipleStates = false;
             // Centers the 71-pixel button vertically: 390 / 2 - 35 = 160.
-            this._leftButton.Location = new Point(0, (this.Height / 2) - 35);
+            this._leftButton.Location = new Point(0, (this.Height / 2) - SCROLL_BUTTON_HEIGHT / 2);
             this._leftButton.Size = new Size(SCROLL_BUTTON_WIDTH, SCROLL_BUTTON_HEIGHT);
             // ScrollButton_Click reads this tag: -1 means the left button; any other value counts
             // as a step to the right.
@@ -175,7 +175,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             this._rightButton.BorderStyle = BorderStyle.None;
             this._rightButton.BackColor = Color.White;
             this._rightButton.AllowMultipleStates = false;
-            this._rightButton.Location = new Point(this.Width - SCROLL_BUTTON_WIDTH, (this.Height / 2) - 35);
+            this._rightButton.Location = new Point(this.Width - SCROLL_BUTTON_WIDTH, (this.Height / 2) - SCROLL_BUTTON_HEIGHT / 2);
             this._rightButton.Size = new Size(SCROLL_BUTTON_WIDTH, SCROLL_BUTTON_HEIGHT);
             this._rightButton.Tag = 1;
             this._rightButton.Click += new EventHandler(ScrollButton_Click);
@@ -286,7 +286,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             // On failure the dirty flag is left set, so Close still warns about unsaved data.
             if (!_editList.SaveSettings())
             {
-                NetTrace.Write("TpsControl_DataSettings::Save_Click: Failed to save setup.\n");
+                NetTrace.Write("TpsForm_DataSettings::Save_Click: Failed to save setup.\n");
 
                 GTPUMessageBox.Show(this, null, _failedSaveString, _failedSaveCaptionString, MessageBoxIcon.Exclamation, MessageBoxButtons.OK);
             }
@@ -324,7 +324,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 
             if (direction != null)
             {
-                if ((int)direction == -1)
+                if (direction == -1)
                 {
                     _activePage--;
                     // Clamped at the first page; the click then does nothing further.

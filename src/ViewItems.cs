@@ -206,15 +206,15 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 
                 if (Environment.OSVersion.Platform == PlatformID.Unix)
                 {
-                    string getFilePath =
+                    string localPath =
                         Path.Combine(LOCAL_TEMPPATH, CONFIGFILE_NAME);
 
                     if (controller.FileSystem.Exists(path))
-                        controller.FileSystem.GetFile(path, getFilePath);
+                        controller.FileSystem.GetFile(path, localPath);
                     else
                         return string.Empty;
 
-                    return getFilePath;
+                    return localPath;
                 }
                 return path;
             }
@@ -236,10 +236,10 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             {
                 if (Environment.OSVersion.Platform == PlatformID.Unix)
                 {
-                    string tempPath = Path.GetFileName(file);
+                    string fileName = Path.GetFileName(file);
                     string putPath = controller.FileSystem.GetEnvironmentVariableValue("HOME");
                     putPath = Path.Combine(putPath, REMOTE_IV_FOLDER);
-                    putPath = Path.Combine(putPath, tempPath);
+                    putPath = Path.Combine(putPath, fileName);
                     controller.FileSystem.PutFile(file, putPath);
                     return true;
                 }
@@ -444,13 +444,13 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                     string[] names = VariableName.Split('/');
 
                     sb.Append("Data: ");
-                    sb.Append(names[1]).Append(" - ");
-                    sb.Append(names[2]).Append(" - ");
+                    sb.Append(names[1]).Append(ViewItems.SEPARATOR_STRING);
+                    sb.Append(names[2]).Append(ViewItems.SEPARATOR_STRING);
                     sb.Append(names[3]);
 
                     if (!string.IsNullOrEmpty(FieldName))
                     {
-                        sb.Append(" - ");
+                        sb.Append(ViewItems.SEPARATOR_STRING);
                         sb.Append(FieldName);
                     }
                 }
