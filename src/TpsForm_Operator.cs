@@ -112,12 +112,12 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                 _dataView.LoadItems(string.Empty, string.Empty);
 
                 // Load in the Operator images.
-                Assembly _assembly = Assembly.GetExecutingAssembly();
-                Stream stream = _assembly.GetManifestResourceStream("DRAVEVIO.Robotics.IntegratedVision.Resources.ledProgramming.png");
+                Assembly assembly = Assembly.GetExecutingAssembly();
+                Stream stream = assembly.GetManifestResourceStream("DRAVEVIO.Robotics.IntegratedVision.Resources.ledProgramming.png");
                 // If the LED image resource is missing, a blank bitmap of the LED size is used, so
                 // the control always has an image.
                 led_Running.OffImage = stream == null ? new Bitmap(led_Running.Size.Width, led_Running.Size.Height) : new Bitmap(stream);
-                stream = _assembly.GetManifestResourceStream("DRAVEVIO.Robotics.IntegratedVision.Resources.ledRunning.png");
+                stream = assembly.GetManifestResourceStream("DRAVEVIO.Robotics.IntegratedVision.Resources.ledRunning.png");
                 led_Running.OnImage = stream == null ? new Bitmap(led_Running.Size.Width, led_Running.Size.Height) : new Bitmap(stream);
 
                 // hook up events.
@@ -833,7 +833,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                                     DateTime time = _startTime.AddMilliseconds(Environment.TickCount - _startTicks);
                                     // The format shows tenths of a second, so 10:00:01.53 is shown
                                     // as 10:00:01.5.
-                                    _timeLabel.Text = string.Format("{0}", time.ToString("yyyy-MM-dd HH:mm:ss.f"));
+                                    _timeLabel.Text = time.ToString("yyyy-MM-dd HH:mm:ss.f");
                                 }
                             }
                         }
@@ -1001,7 +1001,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
 
             // Default mode loads the data items stored under the name "Default" instead of the
             // current job's items.
-            _dataView.UpdateItems(CurrentCamera, (DefaultModeActive ? "Default" : CurrentJob));
+            _dataView.UpdateItems(CurrentCamera, (DefaultModeActive ? ViewItems.DEFAULT_DATA : CurrentJob));
             SetConfigState();
         }
 
@@ -1481,9 +1481,9 @@ namespace DRAVEVIO.Robotics.IntegratedVision
             _dataView.Invalidate();
         }
 
-        private void EnableControls(bool Enable)
+        private void EnableControls(bool enable)
         {
-            if (!Enable)
+            if (!enable)
             {
                 led_Running.Value = false;
                 tpsLabel_ActiveJobDisplay.Text = "";
@@ -1496,7 +1496,7 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                 tpsLabel_ActiveJobDisplay.Text = _cnxHmiDisplay.ChangeJobService.ActiveJobName;
             }
             // The recorder menu is usable only while connected.
-            menuItem_Recorder.Enabled = Enable;
+            menuItem_Recorder.Enabled = enable;
         }
 
         private void RedrawLayout()
@@ -1673,8 +1673,8 @@ namespace DRAVEVIO.Robotics.IntegratedVision
                                     // The output uses at most two decimals, for example 3.14159
                                     // becomes "3.14" and 2 stays "2". That output uses the current
                                     // culture.
-                                    float i = float.Parse(value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
-                                    str = string.Format("{0:#0.##}", i);
+                                    float number = float.Parse(value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
+                                    str = string.Format("{0:#0.##}", number);
                                 }
                                 catch
                                 {
